@@ -80,6 +80,10 @@ namespace EVVEVAN.WCMS.Web.Mvc
           }
         }
       }
+      catch (CmsResourceNotFoundException)
+      {
+        return null;
+      }
       catch (CmsResourceIsRedirectException cre)
       {
         return new RouteData(this, new RedirectHandler(cre.Location, cre.HttpStatusCode, cre.HttpStatusDescription));

@@ -55,7 +55,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
                             var redirectResponse = webResponse as HttpWebResponse;
                             throw new CmsResourceIsRedirectException
                             {
-                                Location = updatedUriBuilder.Uri.AbsolutePath,
+                                Location = updatedUriBuilder.Uri.PathAndQuery,
                                 HttpStatusCode = (int)redirectResponse.StatusCode,
                                 HttpStatusDescription = redirectResponse.StatusDescription
                             };

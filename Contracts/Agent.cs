@@ -1,0 +1,6 @@
+namespace DRCMSRedesign.Contracts
+{
+    public class Agent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DRCMSRedesign.Contracts
+{
+    public class ParagraphElement
+    {
+        public string Text { get; set; }
+    }
+}
