@@ -25,7 +25,7 @@ namespace EVVEVAN.Sleipner.EnyimMemcachedProvider
 
         /// <summary>
         /// Deletes the cached result of the call, keyed by T, the method and its argument values,
-        /// e.g. "IService.GetBody(http://localhost/news/a)".
+        /// e.g. "EVVEVAN.WCMS.Web.Mvc.IO.Contract.IPartialArticleWrapperService.GetArticleWrapperBody(http://localhost/news/a)".
         /// </summary>
         public void Purge<TResult>(Expression<Func<T, TResult>> expression)
         {
