@@ -7,6 +7,7 @@ using EVVEVAN.WCMS.Web.Mvc.HttpHandlers;
 using EVVEVAN.WCMS.Web.Mvc.IO.Contract;
 using EVVEVAN.WCMS.Web.Mvc.IO.Model;
 using EVVEVAN.WCMS.Web.Mvc.SpecializedRoutes;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace EVVEVAN.WCMS.Web.Mvc.Tests
@@ -31,8 +32,8 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
             Assert.Equal("article front /", Mvc(Site.Route(route, "/")));
 
             var json = Site.Run(Site.Route(route, "/news/a?getdata=json"));
-            Assert.Contains("\"Path\": \"/news/a\"", json);
-            Assert.Contains("\"NewsroomOnDutyStaff\": [\r\n    {},\r\n    {}\r\n  ]", json.Replace("\r", "").Replace("\n", "\r\n"));
+            var merged = JObject.Parse(json.Substring(json.IndexOf('{')));
+            Assert.Equal("/news/a 2 2", merged["Path"] + " " + merged["Agents"].Count() + " " + merged["NewsroomOnDutyStaff"].Count());
         }
 
         [Fact]
