@@ -86,7 +86,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         public void GetDataProxyRoutePassesTheCmsXmlThrough()
         {
             var route = new GetDataProxyRoute("{*path}", Site.Cms);
-            Assert.Equal("200 " + File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "/../../../../stubs/content/news/a.xml"), Site.Run(Site.Route(route, "/news/a?getdata=xml")));
+            Assert.Equal("200 " + File.ReadAllText(Site.Root + "stubs/content/news/a.xml"), Site.Run(Site.Route(route, "/news/a?getdata=xml")));
             Assert.StartsWith("404 ", Site.Run(Site.Route(route, "/nothing?getdata=rawxml")));
             Assert.Null(Site.Route(route, "/news/a"));
         }
@@ -104,7 +104,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         public void WcmsHttpPostRouteRoutesAPostedArticleOnly()
         {
             var route = new WcmsHttpPostRoute("{*path}", Site.Mappings);
-            var json = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "/../../../../stubs/content/news/a.json");
+            var json = File.ReadAllText(Site.Root + "stubs/content/news/a.json");
             var routeData = Site.Route(route, "/any", "POST", json);
             Assert.Equal("article show /news/a", Mvc(routeData));
             Assert.Equal(true, routeData.Values["web-stats-do-not-embed"]);

@@ -31,15 +31,15 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
     public static class Site
     {
         public static readonly Uri Cms = new Uri("http://localhost/");
+        public static readonly string Root = AppDomain.CurrentDomain.BaseDirectory + "/../../../../";
         public static readonly string LogFile = Path.GetTempFileName();
         public static readonly List<WebCmsMapping> Mappings = new List<WebCmsMapping>();
         public static readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
 
         static Site()
         {
-            var root = AppDomain.CurrentDomain.BaseDirectory + "/../../../../";
-            CmsStandIn.Program.Start(root + "stubs/content", LogFile, "http://localhost:80/");
-            CmsStandIn.Program.Start(root + "tests/content", LogFile, "http://localhost:8089/");
+            CmsStandIn.Program.Start(Root + "stubs/content", LogFile, "http://localhost:80/");
+            CmsStandIn.Program.Start(Root + "tests/content", LogFile, "http://localhost:8089/");
             var log = new ArticleColliderApiLogService(Cms.ToString());
             Services[typeof(IArticleColliderLogService)] = log;
             Services[typeof(IPartialArticleWrapperService)] = new PartialArticleWrapperService(log);
