@@ -75,10 +75,10 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         [Fact]
         public void RawXmlRouteTakesXmlRightAndOnlyTheInheritedBottomFromTheSection()
         {
-            var real = Site.Services[typeof(IPartialRawXmlService)];
-            Site.Services[typeof(IPartialRawXmlService)] = new SectionNodes();
+            var real = (IPartialRawXmlService)Site.Resolver.GetService(typeof(IPartialRawXmlService));
+            Site.Resolver.Add<IPartialRawXmlService>(new SectionNodes());
             var route = new RawXmlRoute("{*path}", Site.Cms);
-            Site.Services[typeof(IPartialRawXmlService)] = real;
+            Site.Resolver.Add(real);
             Assert.Contains("<XmlRight>section</XmlRight><XmlContentBottom><Own /><InheritedXmlContentBottom>section</InheritedXmlContentBottom>", Site.Run(Site.Route(route, "/news/a?getdata=rawxml")));
         }
 

@@ -10,6 +10,8 @@ using EVVEVAN.WCMS.Web.Mvc.Extensions;
 using EVVEVAN.WCMS.Web.Mvc.IO;
 using EVVEVAN.WCMS.Web.Mvc.Linkifier;
 using EVVEVAN.WCMS.Web.Mvc.Routing;
+using Example;
+using Example.Controllers;
 using EVVEVAN.WCMS.Web.Mvc.SpecializedRoutes;
 using Newtonsoft.Json;
 using Xunit;
@@ -104,7 +106,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         {
             var mappings = new List<WebCmsMapping>();
             var defaults = mappings.MapCmsRoute<ArticleController>(a => true, (c, a) => c.Show(a)).RouteDefaults;
-            Assert.Equal("article show EVVEVAN.WCMS.Web.Mvc.Tests", defaults["controller"] + " " + defaults["action"] + " " + defaults["namespace"]);
+            Assert.Equal("article show Example.Controllers", defaults["controller"] + " " + defaults["action"] + " " + defaults["namespace"]);
             Assert.Throws<ArgumentException>(() => mappings.MapCmsRoute<ArticleController>(a => true, (c, a) => new ArticleController()));
         }
     }

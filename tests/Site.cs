@@ -9,7 +9,6 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
-using DRCMSRedesign.Contracts;
 using EVVEVAN.Sleipner.EnyimMemcachedProvider;
 using EVVEVAN.WCMS.Web.Mvc.IO;
 using EVVEVAN.WCMS.Web.Mvc.IO.Contract;
@@ -17,6 +16,8 @@ using EVVEVAN.WCMS.Web.Mvc.Linkifier;
 using EVVEVAN.WCMS.Web.Mvc.Logging;
 using EVVEVAN.WCMS.Web.Mvc.Logging.Contract;
 using EVVEVAN.WCMS.Web.Mvc.Routing;
+using Example;
+using Example.Controllers;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,18 +35,19 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         public static readonly string Root = AppDomain.CurrentDomain.BaseDirectory + "/../../../../";
         public static readonly string LogFile = Path.GetTempFileName();
         public static readonly List<WebCmsMapping> Mappings = new List<WebCmsMapping>();
-        public static readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
+        public static readonly SiteDependencyResolver Resolver = new SiteDependencyResolver();
 
         static Site()
         {
             CmsStandIn.Program.Start(Root + "stubs/content", LogFile, "http://localhost:80/");
             CmsStandIn.Program.Start(Root + "tests/content", LogFile, "http://localhost:8089/");
             var log = new ArticleColliderApiLogService(Cms.ToString());
-            Services[typeof(IArticleColliderLogService)] = log;
-            Services[typeof(IPartialArticleWrapperService)] = new PartialArticleWrapperService(log);
-            Services[typeof(IPartialRawXmlService)] = new PartialRawXmlService(log);
-            Services[typeof(EnyimMemcachedProvider<IPartialArticleWrapperService>)] = new EnyimMemcachedProvider<IPartialArticleWrapperService>("127.0.0.1:11211");
-            DependencyResolver.SetResolver(t => Services.ContainsKey(t) ? Services[t] : t.IsAbstract ? null : Activator.CreateInstance(t), t => new object[0]);
+            Resolver.Add<IArticleColliderLogService>(log);
+            Resolver.Add<IPartialArticleWrapperService>(new PartialArticleWrapperService(log));
+            Resolver.Add<IPartialRawXmlService>(new PartialRawXmlService(log));
+            Resolver.Add(new EnyimMemcachedProvider<IPartialArticleWrapperService>("127.0.0.1:11211"));
+            Resolver.Add(new EnyimMemcachedProvider<IPartialRawXmlService>("127.0.0.1:11211"));
+            DependencyResolver.SetResolver(Resolver);
 
             MetaSectionTable.MetaSections.Sections.Add(new List<string>());
             MetaSectionTable.MetaSections.Sections.Add(new List<string> { "news" });
@@ -95,20 +97,6 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
             }
             throw new Exception("Not logged: " + string.Join(", ", texts));
         }
-    }
-
-    public class ArticleController : Controller
-    {
-        public ActionResult Front(ArticleWrapper articleWrapper) { return null; }
-        public ActionResult Show(ArticleWrapper articleWrapper) { return null; }
-    }
-
-    [LinkifierKeyword("article")]
-    public class ArticleLinkifier : ILinkifier
-    {
-        public void Start(RequestContext requestContext) { }
-        public string Process(RequestContext requestContext, string keyword, string param) { return "<a href=\"" + param + "\">" + keyword + "</a>"; }
-        public void Done(RequestContext requestContext) { }
     }
 
     public class Request : HttpRequestBase
