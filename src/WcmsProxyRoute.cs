@@ -93,6 +93,7 @@ namespace EVVEVAN.WCMS.Web.Mvc
         var httpResponse = we.Response as HttpWebResponse;
         if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
         {
+          httpResponse.Close();
           return null;
         }
         throw;

@@ -14,7 +14,8 @@ namespace EVVEVAN.WCMS.Web.Mvc
 
     public int GetHashCode(string obj)
     {
-      return obj.GetHashCode();
+      // One hash for every string, since "*" equals them all.
+      return 0;
     }
   }
 }

@@ -31,7 +31,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         static UrlHelper Url(string method)
         {
             var routes = new RouteCollection { new Route("{controller}/{action}", new MvcRouteHandler()) };
-            return new UrlHelper(new RequestContext(new Context(new Request("/news/a", method)), new RouteData()), routes);
+            return new UrlHelper(new RequestContext(new Context(new Request("/news/a?x=1", method)), new RouteData()), routes);
         }
 
         [Fact]

@@ -53,6 +53,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
             var route = new RawXmlRoute("{*path}", Site.Cms);
             var xml = Site.Run(Site.Route(route, "/news/a?getdata=rawxml"));
             Assert.Contains("<XmlRight><Box>News right column</Box></XmlRight><XmlContentBottom><InheritedXmlContentBottom><Box>News footer</Box>", xml);
+            Assert.IsType<XmlResultHandler>(Site.Route(route, "/news/b?getdata=rawxml").RouteHandler);
             Assert.IsType<NotFoundHandler>(Site.Route(route, "/news/old?getdata=xml").RouteHandler);
             Assert.IsType<NotFoundHandler>(Site.Route(route, "/nothing?getdata=rawxml").RouteHandler);
             Assert.Null(Site.Route(route, "/news/a?getdata=json"));

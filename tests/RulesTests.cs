@@ -46,6 +46,8 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
             Assert.Equal("/news/a", Read(new StreamReader(provider.GetStream("http://localhost/news/moved?getdata=json")).ReadToEnd()).Path);
             var redirect = Assert.Throws<CmsResourceIsRedirectException>(() => provider.GetStream("http://localhost/news/moved-query?getdata=json&noagents=true"));
             Assert.Equal("/news/b?page=2 301", redirect.Location + " " + redirect.HttpStatusCode);
+            Assert.Equal("http://example.test/news/b?page=2", Assert.Throws<CmsResourceIsRedirectException>(() => provider.GetStream("http://localhost:8089/elsewhere?getdata=json")).Location);
+            Assert.Equal(File.ReadAllText(Site.Root + "stubs/content/about.html"), new StreamReader(provider.GetStream("http://localhost:8089/absolute")).ReadToEnd());
             Assert.Equal("Too many redirects were attempted", Assert.Throws<WebException>(() => provider.GetStream("http://localhost:8089/loop?getdata=json")).Message);
             Assert.Throws<CmsResourceNotFoundException>(() => provider.GetStream("http://localhost/nothing?getdata=json"));
         }
@@ -56,6 +58,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
             Assert.Equal("/news", MetaSectionTable.FindSection(new Uri("http://localhost/News/A/b?x=1")));
             MetaSectionTable.MetaSections.Sections.Add(new List<string> { "*", "sport" });
             Assert.Equal("/tv/sport", MetaSectionTable.FindSection(new Uri("http://localhost/tv/sport/match")));
+            Assert.Contains("sport", new HashSet<string>(new[] { "*" }, new WildCardEqualityComparer()));
 
             var article = new CmsArticleFamilyUrl(new Uri("http://localhost/news/a"), false);
             Assert.Equal(article, new CmsArticleFamilyUrl(new Uri("http://cms.test/news/b"), false));

@@ -101,12 +101,13 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
 
     public class Request : HttpRequestBase
     {
-        readonly string _path, _method;
+        readonly string _url, _path, _method;
         readonly NameValueCollection _query;
         readonly Stream _body;
 
         public Request(string url, string method = "GET", string body = "")
         {
+            _url = url;
             var parts = url.Split('?');
             _path = parts[0];
             _query = HttpUtility.ParseQueryString(parts.Length > 1 ? parts[1] : "");
@@ -118,7 +119,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         public override string PathInfo { get { return ""; } }
         public override string Path { get { return _path; } }
         public override string ApplicationPath { get { return "/"; } }
-        public override Uri Url { get { return new Uri("http://site.test:8080" + _path); } }
+        public override Uri Url { get { return new Uri("http://site.test:8080" + _url); } }
         public override NameValueCollection QueryString { get { return _query; } }
         public override NameValueCollection Headers { get; } = new NameValueCollection();
         public override NameValueCollection ServerVariables { get; } = new NameValueCollection();

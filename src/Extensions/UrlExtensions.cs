@@ -38,7 +38,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Extensions
             }
 
             var baseUri = urlHelper.RequestContext.HttpContext.Request.Url;
-            var uriBuilder = new UriBuilder(baseUri) {Port = baseUri.IsDefaultPort ? -1 : baseUri.Port, Path = localRoute};
+            var uriBuilder = new UriBuilder(baseUri) {Port = baseUri.IsDefaultPort ? -1 : baseUri.Port, Path = localRoute, Query = string.Empty};
             if(!string.IsNullOrEmpty(_overridenCrossSiteHost))
             {
                 uriBuilder.Host = _overridenCrossSiteHost;
@@ -52,7 +52,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Extensions
 
             var baseUri = urlHelper.RequestContext.HttpContext.Request.Url;
             // Action links are always absolute, whatever the request method.
-            var uriBuilder = new UriBuilder(baseUri) { Port = baseUri.IsDefaultPort ? -1 : baseUri.Port, Path = localRoute };
+            var uriBuilder = new UriBuilder(baseUri) { Port = baseUri.IsDefaultPort ? -1 : baseUri.Port, Path = localRoute, Query = string.Empty };
             if (!string.IsNullOrEmpty(_overridenCrossSiteHost))
             {
                 uriBuilder.Host = _overridenCrossSiteHost;

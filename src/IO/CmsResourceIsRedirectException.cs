@@ -13,7 +13,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO {
         /// Fields missing from the serialized data make the catch end reading, so later properties
         /// keep their defaults.
         /// </summary>
-        public CmsResourceIsRedirectException(SerializationInfo info, StreamingContext context) {
+        public CmsResourceIsRedirectException(SerializationInfo info, StreamingContext context) : base(info, context) {
             if (info != null) {
                 try {
                     Location = info.GetString("Location");

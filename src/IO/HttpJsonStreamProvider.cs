@@ -45,7 +45,8 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
                         var redirectUri = new Uri(uri, location);
 
                         // A redirect that has its own query goes to the browser instead, with the
-                        // content-system flags getData and noagents removed from the query.
+                        // content-system flags getData and noagents removed from the query; only a
+                        // redirect to another host keeps its host.
                         if (!string.IsNullOrEmpty(redirectUri.Query))
                         {
                             var queryParameters = HttpUtility.ParseQueryString(redirectUri.Query);
@@ -55,7 +56,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
                             var redirectResponse = webResponse as HttpWebResponse;
                             throw new CmsResourceIsRedirectException
                             {
-                                Location = updatedUriBuilder.Uri.PathAndQuery,
+                                Location = redirectUri.Authority == uri.Authority ? updatedUriBuilder.Uri.PathAndQuery : updatedUriBuilder.Uri.AbsoluteUri,
                                 HttpStatusCode = (int)redirectResponse.StatusCode,
                                 HttpStatusDescription = redirectResponse.StatusDescription
                             };
@@ -68,9 +69,9 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
                             throw new WebException("Too many redirects were attempted");
                         }
 
-                        // Keeps the original query on the new path; Substring(1) drops the leading
+                        // Keeps the original query on the redirect's target; TrimStart drops the leading
                         // "?" that UriBuilder would add again.
-                        var updatedUri = new UriBuilder(uri) { Path = location, Query = uri.Query.Substring(1) };
+                        var updatedUri = new UriBuilder(redirectUri) { Query = uri.Query.TrimStart('?') };
 
                         return GetStream(updatedUri.Uri.ToString(), redirects);
                     }
@@ -105,6 +106,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
                 // Only 404 gets its own exception; other HTTP errors propagate unchanged.
                 if(webResponse.StatusCode == HttpStatusCode.NotFound)
                 {
+                    webResponse.Close();
                     throw new CmsResourceNotFoundException();
                 }
 

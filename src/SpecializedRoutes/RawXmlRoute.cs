@@ -56,7 +56,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.SpecializedRoutes
         var xmlDocument = XDocument.Parse(rawXmlDocument);
         var expiryDate = xmlDocument.Descendants("PostingProperties").Single().Element("ExpiryDate");
 
-        var d = DateTime.ParseExact(expiryDate.Value, "dd. MMMM yyyy HH.mm", CultureInfo.GetCultureInfo("da-dk"), DateTimeStyles.AssumeLocal);
+        var d = string.IsNullOrEmpty((string)expiryDate) ? DateTime.MaxValue : DateTime.ParseExact(expiryDate.Value, "dd. MMMM yyyy HH.mm", CultureInfo.GetCultureInfo("da-dk"), DateTimeStyles.AssumeLocal);
 
         if (d < DateTime.Now)
         {
