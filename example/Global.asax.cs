@@ -25,14 +25,7 @@ namespace Example
             var settings = ConfigurationManager.AppSettings;
             var cmsSiteRoot = new Uri(settings["cms-root-url"]);
 
-            var logService = new ArticleColliderApiLogService(settings["logging-api-url"]);
-            var resolver = new SiteDependencyResolver();
-            resolver.Add<IArticleColliderLogService>(logService);
-            resolver.Add<IPartialArticleWrapperService>(new PartialArticleWrapperService(logService));
-            resolver.Add<IPartialRawXmlService>(new PartialRawXmlService(logService));
-            resolver.Add(new EnyimMemcachedProvider<IPartialArticleWrapperService>(settings["memcached-server"]));
-            resolver.Add(new EnyimMemcachedProvider<IPartialRawXmlService>(settings["memcached-server"]));
-            DependencyResolver.SetResolver(resolver);
+            RegisterServices(settings["logging-api-url"], settings["memcached-server"]);
 
             // The front page section, and the news section.
             MetaSectionTable.MetaSections.Sections.Add(new List<string>());
@@ -61,6 +54,22 @@ namespace Example
             routes.Add(new CompiledArticleWrapperSampleRoute("samples/{id}", typeof(MvcApplication).Assembly, "Example.samples", mappings));
             routes.Add(new WcmsHttpPostRoute("{*path}", mappings));
             routes.Add(proxyRoutes ? (RouteBase)new WcmsProxyRoute("{*path}", cmsSiteRoot.ToString(), mappings) : new PartialWrapperProxyRoute("{*path}", mappings, cmsSiteRoot));
+        }
+
+        /// <summary>
+        /// Sets the resolver that hands the routes their services, and gives it back.
+        /// </summary>
+        public static SiteDependencyResolver RegisterServices(string loggingApiUrl, string memcachedServer)
+        {
+            var logService = new ArticleColliderApiLogService(loggingApiUrl);
+            var resolver = new SiteDependencyResolver();
+            resolver.Add<IArticleColliderLogService>(logService);
+            resolver.Add<IPartialArticleWrapperService>(new PartialArticleWrapperService(logService));
+            resolver.Add<IPartialRawXmlService>(new PartialRawXmlService(logService));
+            resolver.Add(new EnyimMemcachedProvider<IPartialArticleWrapperService>(memcachedServer));
+            resolver.Add(new EnyimMemcachedProvider<IPartialRawXmlService>(memcachedServer));
+            DependencyResolver.SetResolver(resolver);
+            return resolver;
         }
 
         protected void Application_Error()

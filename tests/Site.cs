@@ -9,12 +9,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
-using EVVEVAN.Sleipner.EnyimMemcachedProvider;
-using EVVEVAN.WCMS.Web.Mvc.IO;
-using EVVEVAN.WCMS.Web.Mvc.IO.Contract;
 using EVVEVAN.WCMS.Web.Mvc.Linkifier;
-using EVVEVAN.WCMS.Web.Mvc.Logging;
-using EVVEVAN.WCMS.Web.Mvc.Logging.Contract;
 using EVVEVAN.WCMS.Web.Mvc.Routing;
 using Example;
 using Example.Controllers;
@@ -35,19 +30,12 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         public static readonly string Root = AppDomain.CurrentDomain.BaseDirectory + "/../../../../";
         public static readonly string LogFile = Path.GetTempFileName();
         public static readonly List<WebCmsMapping> Mappings = new List<WebCmsMapping>();
-        public static readonly SiteDependencyResolver Resolver = new SiteDependencyResolver();
+        public static readonly SiteDependencyResolver Resolver = MvcApplication.RegisterServices(Cms.ToString(), "127.0.0.1:11211");
 
         static Site()
         {
             CmsStandIn.Program.Start(Root + "stubs/content", LogFile, "http://localhost:80/");
             CmsStandIn.Program.Start(Root + "tests/content", LogFile, "http://localhost:8089/");
-            var log = new ArticleColliderApiLogService(Cms.ToString());
-            Resolver.Add<IArticleColliderLogService>(log);
-            Resolver.Add<IPartialArticleWrapperService>(new PartialArticleWrapperService(log));
-            Resolver.Add<IPartialRawXmlService>(new PartialRawXmlService(log));
-            Resolver.Add(new EnyimMemcachedProvider<IPartialArticleWrapperService>("127.0.0.1:11211"));
-            Resolver.Add(new EnyimMemcachedProvider<IPartialRawXmlService>("127.0.0.1:11211"));
-            DependencyResolver.SetResolver(Resolver);
 
             MetaSectionTable.MetaSections.Sections.Add(new List<string>());
             MetaSectionTable.MetaSections.Sections.Add(new List<string> { "news" });
