@@ -14,9 +14,9 @@ namespace Example
         {
         }
 
-        public string Process(RequestContext requestContext, string keyword, string param)
+        public string Process(RequestContext requestContext, string subject, string param)
         {
-            return "<a href=\"" + HttpUtility.HtmlAttributeEncode(param) + "\">" + HttpUtility.HtmlEncode(keyword) + "</a>";
+            return "<a href=\"" + HttpUtility.HtmlAttributeEncode(param) + "\">" + HttpUtility.HtmlEncode(subject) + "</a>";
         }
 
         public void Done(RequestContext requestContext)

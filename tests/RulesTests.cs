@@ -77,7 +77,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Tests
         class NoKeyword : ILinkifier
         {
             public void Start(RequestContext requestContext) { }
-            public string Process(RequestContext requestContext, string keyword, string param) { return null; }
+            public string Process(RequestContext requestContext, string subject, string param) { return null; }
             public void Done(RequestContext requestContext) { }
         }
 

@@ -38,14 +38,14 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
                     // page.
                     stream.Position = 0;
                     streamReader.DiscardBufferedData();
-                    var sonyDolBoyResponse = streamReader.ReadToEnd();
+                    var responseText = streamReader.ReadToEnd();
                     // Checks both casings of the doctype; any other HTML passes through as the
                     // original parse error.
-                    if(sonyDolBoyResponse.Contains("<!DOCTYPE html") || sonyDolBoyResponse.Contains("<!DOCTYPE HTML"))
+                    if(responseText.Contains("<!DOCTYPE html") || responseText.Contains("<!DOCTYPE HTML"))
                     {
                         var exception = new CmsResourceIsNotArticleWrapperException
                                             {
-                                                HtmlString = sonyDolBoyResponse
+                                                HtmlString = responseText
                                             };
                         throw exception;
                         

@@ -6,7 +6,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Linkifier
   {
     void Start(RequestContext requestContext);
 
-    string Process(RequestContext requestContext, string keyword, string param);
+    string Process(RequestContext requestContext, string subject, string param);
 
     void Done(RequestContext requestContext);
   }

@@ -51,10 +51,10 @@ namespace EVVEVAN.WCMS.Web.Mvc.SpecializedRoutes
           return new RouteData(this, new NotFoundHandler());
         }
 
-        var articleType = new CmsArticleFamilyUrl(cmsResourceUri, articleWrapper.IsFrontPage());
+        var articleFamilyUrl = new CmsArticleFamilyUrl(cmsResourceUri, articleWrapper.IsFrontPage());
 
-        System.Diagnostics.Debug.WriteLine("Article family is: " + articleType);
-        var articleWrapperPartials = _partialArticleWrapperService.GetCommonMembers(articleType);
+        System.Diagnostics.Debug.WriteLine("Article family is: " + articleFamilyUrl);
+        var articleWrapperPartials = _partialArticleWrapperService.GetCommonMembers(articleFamilyUrl);
 
         articleWrapper.Agents = articleWrapperPartials.MetaAgents;
         articleWrapper.NewsroomOnDutyStaff = articleWrapperPartials.NewsroomOnDutyStaff;

@@ -45,8 +45,8 @@ namespace EVVEVAN.WCMS.Web.Mvc.SpecializedRoutes
 
       try
       {
-        var xmlRouteData = httpContext.Request.GetCmsResourceUri(_cmsSiteRoot);
-        var rawXmlDocument = _partialRawXmlService.GetRawXmlBody(xmlRouteData);
+        var cmsResourceUri = httpContext.Request.GetCmsResourceUri(_cmsSiteRoot);
+        var rawXmlDocument = _partialRawXmlService.GetRawXmlBody(cmsResourceUri);
 
         if (string.IsNullOrEmpty(rawXmlDocument))
         {
@@ -56,33 +56,33 @@ namespace EVVEVAN.WCMS.Web.Mvc.SpecializedRoutes
         var xmlDocument = XDocument.Parse(rawXmlDocument);
         var expiryDate = xmlDocument.Descendants("PostingProperties").Single().Element("ExpiryDate");
 
-        var d = string.IsNullOrEmpty((string)expiryDate) ? DateTime.MaxValue : DateTime.ParseExact(expiryDate.Value, "dd. MMMM yyyy HH.mm", CultureInfo.GetCultureInfo("da-dk"), DateTimeStyles.AssumeLocal);
+        var expiryTime = string.IsNullOrEmpty((string)expiryDate) ? DateTime.MaxValue : DateTime.ParseExact(expiryDate.Value, "dd. MMMM yyyy HH.mm", CultureInfo.GetCultureInfo("da-dk"), DateTimeStyles.AssumeLocal);
 
-        if (d < DateTime.Now)
+        if (expiryTime < DateTime.Now)
         {
           return new RouteData(this, new NotFoundHandler());
         }
        
-        var tt = xmlDocument.Descendants("TemplateType").FirstOrDefault(); 
+        var templateType = xmlDocument.Descendants("TemplateType").FirstOrDefault(); 
 
-        var articleType = tt != null && 
-                          tt.Value != "NewsArticle";
+        var isFrontPage = templateType != null && 
+                          templateType.Value != "NewsArticle";
 
-        var cmsArticleFamilyUrl = new CmsArticleFamilyUrl(xmlRouteData, articleType);
+        var cmsArticleFamilyUrl = new CmsArticleFamilyUrl(cmsResourceUri, isFrontPage);
 
         System.Diagnostics.Debug.WriteLine("XML Article family is: " + cmsArticleFamilyUrl);
 
         var postingContent = xmlDocument.Descendants("PostingContent").Single();
 
-        var getCommonNodes = _partialRawXmlService.GetRawXmlCommonNodes(cmsArticleFamilyUrl);
+        var commonNodes = _partialRawXmlService.GetRawXmlCommonNodes(cmsArticleFamilyUrl);
 
         var xmlRight = postingContent.Element("XmlRight");
-        var xmlRightProperty = getCommonNodes.Get(a => a.XmlRight);
+        var xmlRightProperty = commonNodes.Get(a => a.XmlRight);
         if (xmlRight != null && xmlRightProperty != null)
           xmlRight.ReplaceWith(xmlRightProperty);
 
         var xmlContentBottom = postingContent.Element("XmlContentBottom");
-        var xmlContentBottomProperty = getCommonNodes.Get(a => a.XmlContentBottom);
+        var xmlContentBottomProperty = commonNodes.Get(a => a.XmlContentBottom);
         if (xmlContentBottom != null && xmlContentBottomProperty != null)
         {
           var inheritedXmlContentBottom = xmlContentBottom.Element("InheritedXmlContentBottom");
