@@ -17,7 +17,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Extensions {
             // root's path in front of it.
             string path = request.AppRelativeCurrentExecutionFilePath.ToLower(); 
 
-            Uri relativeUri = cmsSiteRoot.CombineRelativePath(path.ToLower());
+            Uri relativeUri = cmsSiteRoot.CombineRelativePath(path);
             if (includeQuery) {
                 var ub = new UriBuilder(relativeUri);
                 ub.Query = request.QueryString.ToString();

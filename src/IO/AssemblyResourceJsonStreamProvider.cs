@@ -19,18 +19,16 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO
         }
         public Stream GetStream(string sampleName)
         {
-            string assemblyResourceName = sampleName;
-            
             // Names must match exactly and case-sensitively, which means the full
             // namespace-qualified resource name.
-            if (!_sampleAssembly.GetManifestResourceNames().Any(a => a == assemblyResourceName ))
+            if (!_sampleAssembly.GetManifestResourceNames().Any(a => a == sampleName ))
             {
                 throw new ArgumentException("Could not locate sample [" + sampleName + "]", "sampleName");
             }
 
             // Copies into memory so the caller gets a seekable stream that stays valid after the
             // resource stream is disposed.
-            using (var stream = _sampleAssembly.GetManifestResourceStream(assemblyResourceName))
+            using (var stream = _sampleAssembly.GetManifestResourceStream(sampleName))
             {
                 var memStream = new MemoryStream();
                 byte[] buffer = new byte[0x800];

@@ -44,8 +44,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO {
             Debug.WriteLine("Loaded " + builder + " in " + sw.ElapsedMilliseconds);
             // Casting to int keeps the millisecond count, which only overflows past about 24 days.
             _articleColliderLogService.LogTemporalEvent(new TemporalEvent() { Name = "RAWXML_BODY", Description = builder.ToString(), Duration = (int)sw.ElapsedMilliseconds});
-            var output = xml.ToString();
-            return output;
+            return xml.ToString();
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.Logging {
                                     using (WebResponse response = request.EndGetResponse(responseAsyncState)) {
                                         using (Stream stream = response.GetResponseStream()) {
                                             using (var reader = new StreamReader(stream, Encoding.UTF8)) {
-                                                string xml = reader.ReadToEnd();
+                                                reader.ReadToEnd();
                                             }
                                         }
                                     } 

@@ -11,7 +11,7 @@ namespace EVVEVAN.WCMS.Web.Mvc.IO.Model {
         /// </summary>
         public XElement Get(Func<RawXmlCommonNodes, string> selector) {
             var value = selector(this);
-            if (string.IsNullOrEmpty(selector(this))) return null;
+            if (string.IsNullOrEmpty(value)) return null;
             return XElement.Parse(value);
         }
     }
